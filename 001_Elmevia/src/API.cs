@@ -9,5 +9,13 @@ namespace Elmevia
         {
             obtenerVersion(outputParameters);
         }
+
+        /// <summary>
+        /// Puts the library's version, the assembly's, under "Version" in outputParameters.
+        /// </summary>
+        public static void obtenerVersion(global::System.Collections.Hashtable outputParameters)
+        {
+            outputParameters["Version"] = typeof(API).Assembly.GetName().Version.ToString(3);
+        }
     }
 }
