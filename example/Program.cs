@@ -13,12 +13,6 @@ bool paso(bool exito)
 
 if (paso(utilerias.getVersion()))
     Console.WriteLine("Versión: " + utilerias.getLastExito());
-utilerias.iniciarParametrosTransaccion();
-utilerias.agregarParametroTransaccion("Port", Environment.GetEnvironmentVariable("PINPAD_PUERTO"));
-utilerias.agregarParametroTransaccion("BaudRate", "19200");
-utilerias.agregarParametroTransaccion("Parity", "N");
-utilerias.agregarParametroTransaccion("StopBits", "1");
-utilerias.agregarParametroTransaccion("DataBits", "8");
 if (paso(utilerias.inicializarPinPad()))
 {
     if (paso(utilerias.iniciarTransaccion()))

@@ -28,21 +28,9 @@ namespace LanroMex.Tests
             return File.ReadAllText(Environment.GetEnvironmentVariable("PINPAD_BITACORA"));
         }
 
-        static Utilerias2 ConPuerto(string puerto)
-        {
-            Utilerias2 utilerias = new Utilerias2();
-            utilerias.iniciarParametrosTransaccion();
-            utilerias.agregarParametroTransaccion("Port", puerto);
-            utilerias.agregarParametroTransaccion("BaudRate", "19200");
-            utilerias.agregarParametroTransaccion("Parity", "N");
-            utilerias.agregarParametroTransaccion("StopBits", "1");
-            utilerias.agregarParametroTransaccion("DataBits", "8");
-            return utilerias;
-        }
-
         static Utilerias2 Abrir()
         {
-            Utilerias2 utilerias = ConPuerto(Environment.GetEnvironmentVariable("PINPAD_PUERTO"));
+            Utilerias2 utilerias = new Utilerias2();
             Assert.True(utilerias.inicializarPinPad(), utilerias.getLastError());
             return utilerias;
         }
@@ -98,12 +86,13 @@ namespace LanroMex.Tests
         [Fact]
         public void FallasAlAbrirYLiberar()
         {
-            Utilerias2 sinParametros = new Utilerias2();
-            Assert.False(sinParametros.inicializarPinPad());
-            Assert.StartsWith("Falla al iniciar el pinpad: ", sinParametros.getLastError());
-
-            Utilerias2 sinPuerto = ConPuerto("/dev/no-existe");
-            Assert.False(sinPuerto.inicializarPinPad());
+            string puerto = Environment.GetEnvironmentVariable("PINPAD_PUERTO");
+            Environment.SetEnvironmentVariable("PINPAD_PUERTO", "/dev/no-existe");
+            Utilerias2 sinPuerto = new Utilerias2();
+            bool abrio = sinPuerto.inicializarPinPad();
+            Environment.SetEnvironmentVariable("PINPAD_PUERTO", puerto);
+            Assert.False(abrio);
+            Assert.StartsWith("Falla al iniciar el pinpad: ", sinPuerto.getLastError());
             Assert.Contains("/dev/no-existe", sinPuerto.getLastError());
 
             Assert.False(sinPuerto.finalizarPinPad());

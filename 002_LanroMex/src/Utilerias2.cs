@@ -13,12 +13,12 @@ namespace LanroMex
         private string error;
         private string exito;
         Hashtable parametrosTransaccion;
-        Hashtable SalidaTransaccion;
+        Hashtable SalidaTransaccion = new Hashtable();
 
         static Hashtable getConfig()
         {
             Hashtable conf = new Hashtable();
-            conf.Add("Port", "COM9");
+            conf.Add("Port", Environment.GetEnvironmentVariable("PINPAD_PUERTO") ?? "COM9");
             conf.Add("BaudRate", "19200");
             conf.Add("Parity", "N");
             conf.Add("StopBits", "1");
@@ -42,7 +42,7 @@ namespace LanroMex
             exito = "";
             try
             {
-                pinpad.prepareDevice(parametrosTransaccion);
+                pinpad.prepareDevice(getConfig());
                 return true;
             }
             catch (ElmeviaException e)
