@@ -1,3 +1,5 @@
+using System.Collections;
+
 namespace Elmevia
 {
     public partial class API
@@ -5,7 +7,7 @@ namespace Elmevia
         /// <summary>
         /// Fills the caller's outputParameters table through obtenerVersion; nothing is returned.
         /// </summary>
-        public static void getVersion(global::System.Collections.Hashtable outputParameters)
+        public static void getVersion(Hashtable outputParameters)
         {
             obtenerVersion(outputParameters);
         }
@@ -13,7 +15,7 @@ namespace Elmevia
         /// <summary>
         /// Puts the library's version, the assembly's, under "Version" in outputParameters.
         /// </summary>
-        public static void obtenerVersion(global::System.Collections.Hashtable outputParameters)
+        public static void obtenerVersion(Hashtable outputParameters)
         {
             outputParameters["Version"] = typeof(API).Assembly.GetName().Version.ToString(3);
         }

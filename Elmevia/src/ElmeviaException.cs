@@ -5,7 +5,7 @@ namespace Elmevia
     /// <summary>
     /// Exception type specific to this library.
     /// </summary>
-    public class ElmeviaException : global::System.Exception
+    public class ElmeviaException : Exception
     {
         /// <summary>
         /// Carries only the message; no inner exception is kept.
