@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Runtime.CompilerServices;
 using Elmevia;
 using Elmevia.PinPad;
 
@@ -139,24 +138,22 @@ namespace LanroMex
         public bool procesarTransacction()
         {
 
-            Hashtable entrada = parametrosTransaccion, salida = new Hashtable();
+            Hashtable salida = new Hashtable();
             exito = "";
             try
             {
-                pinpad.processTransaction(entrada, salida);
+                pinpad.processTransaction(parametrosTransaccion, salida);
                 SalidaTransaccion = salida;
                 string elmevia = (string) salida["CodigoElmevia"];
                 if (elmevia.Equals("1")){
                     string codigoAutorizacion = (string)salida["CodigoAutorizacion"];
-                    string male = "Aprobada: " + codigoAutorizacion;
                     exito = codigoAutorizacion;
-                    despliegaTexto(male);
+                    despliegaTexto("Aprobada: " + codigoAutorizacion);
                     return true;
                 }
                 else {
                     error = "Transacción declinada";
-                    string male = "Declinada";
-                    despliegaTexto(male);
+                    despliegaTexto("Declinada");
                     return true;
                 }
             }
@@ -217,7 +214,6 @@ namespace LanroMex
                 entrada.Add("Monto", "1.00");
                 pinpad.readCard(entrada, salida);
                 SalidaTransaccion = salida;
-                string track2 = (string)salida["track2"];
                 string track1 = (string)salida["track1"];
                 if (track1 == null)
                     return 1;
