@@ -59,8 +59,8 @@ namespace Elmevia.PinPad
         }
 
         /// <summary>
-        /// liberarDispositivo is not declared abstract here, so it must be implemented in another
-        /// part of this partial class.
+        /// liberarDispositivo is not declared abstract here: the other part of this partial class,
+        /// in PinPadGenerica.cs, implements it.
         /// </summary>
         public virtual void releaseDevice()
         {
